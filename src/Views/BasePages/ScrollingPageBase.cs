@@ -373,7 +373,7 @@ string? homePageName = null)
         protected override async void OnAppearing()
         {
             base.OnAppearing();
-            var registration = await _deviceRegistrationManager.GetLocalDeviceRegistrationAsync();
+            var registration = await _deviceRegistrationManager.GetLocalDeviceRegistration();
         }
 
         protected override void OnDisappearing()
