@@ -171,6 +171,7 @@ string? homePageName = null)
             // Assigned after BuildLayout, so the connectivity bar's binding to this property is
             // already in place.
             NetworkStatusMonitor = networkStatusMonitor;
+            HandlerChanged += OnHandlerChanged;
         }
 
         private void BuildLayout()
@@ -374,6 +375,11 @@ string? homePageName = null)
         {
             base.OnAppearing();
             var registration = await _deviceRegistrationManager.GetLocalDeviceRegistration();
+            if (registration != null)
+            {
+                TenantCode = registration.TenantCode;
+                DeviceCode = registration.DeviceCode;
+            }
         }
 
         protected override void OnDisappearing()
