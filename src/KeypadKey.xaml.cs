@@ -17,8 +17,8 @@ public partial class KeypadKey : ContentView
             BindingMode.OneWay);
 
     /// <summary>
-    /// Command and CommandParameter are stored as bindable values; this class never executes the
-    /// command itself.
+    /// Command and CommandParameter are bound to the key's button, which executes the command when
+    /// the key is clicked.
     /// </summary>
     public static readonly BindableProperty CommandProperty =
         BindableProperty.Create(
