@@ -250,6 +250,9 @@ namespace TELTATRO.Mobile.Controls
 
                 if (NetworkStatusMonitor != null)
                 {
+                    // The monitor's change callback may have subscribed already: one subscription
+                    // is kept, so that a replacement detaches the old monitor fully.
+                    NetworkStatusMonitor.ConnectivityChanged -= OnConnectivityChanged;
                     NetworkStatusMonitor.ConnectivityChanged += OnConnectivityChanged;
                 }
             }
