@@ -34,6 +34,16 @@ public static class TestHost
         return view;
     }
 
+    /// <summary>Waits for what a control finishes later, such as the end of an animation.</summary>
+    public static async Task Until(Func<bool> condition)
+    {
+        for (var waited = 0; !condition() && waited < 5000; waited += 20)
+        {
+            await Task.Delay(20);
+        }
+        Assert.True(condition());
+    }
+
     public static T Find<T>(IVisualTreeElement root, Func<T, bool>? match = null) =>
         root.GetVisualTreeDescendants().OfType<T>().First(element => match?.Invoke(element) ?? true);
 
@@ -92,6 +102,8 @@ public class FakeMonitor : INetworkStatusMonitor
     public bool IsOnline { get; private set; } = true;
     public NetworkAccess NetworkAccess { get; private set; } = NetworkAccess.Internet;
     public event EventHandler<ConnectivityChangedEventArgs>? ConnectivityChanged;
+
+    public bool HasListeners => ConnectivityChanged != null;
 
     public void Change(bool isOnline, NetworkAccess networkAccess)
     {
