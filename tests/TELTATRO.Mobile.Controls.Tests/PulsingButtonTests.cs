@@ -45,7 +45,7 @@ public class PulsingButtonTests
         var button = Show(() => new PulsingButton { ButtonText = "Go", GlowColor = new Color(1f, 0.5f, 0f, 0.3f) });
 
         Assert.Equal("Go", Field<Button>(button, "MainButton").Text);
-        Assert.Equal(Color.FromArgb("#FF7F00"), ((SolidColorBrush)Field<Border>(button, "GlowBorder").Stroke).Color);
+        Assert.Equal(Color.FromArgb("#FF7F00"), ((SolidColorBrush)Field<Border>(button, "GlowBorder").Stroke!).Color);
     }
 
     [Fact]
