@@ -165,9 +165,9 @@ public partial class PulsingButton : ContentView, INotifyPropertyChanged
         // The starting interval is the 4000 ms constant. PulseInterval reaches the timer only
         // through its change callback.
         _pulseTimer = new System.Timers.Timer(PulseDurationInBetweenPulses);
-        // System.Timers.Timer raises Elapsed on a thread-pool thread, so StartPulseAnimation has
-        // to dispatch all view work to the main thread.
-        _pulseTimer.Elapsed += (sender, args) => StartPulseAnimation();
+        // System.Timers.Timer raises Elapsed on a thread-pool thread, so the tick is dispatched to
+        // the main thread, where Pulse and the enabled state also change the sweep.
+        _pulseTimer.Elapsed += (sender, args) => MainThread.BeginInvokeOnMainThread(StartPulseAnimation);
         _pulseTimer.AutoReset = true;
 
         // This must come after the timer is created, because UpdatePulseTimer returns early while
@@ -250,9 +250,9 @@ public partial class PulsingButton : ContentView, INotifyPropertyChanged
         }
         else
         {
-            // Clean up resources when the handler is removed
-            _pulseTimer?.Dispose();
-            _pulseTimer = null;
+            // Stop pulsing when the handler is removed. A handler attached again restarts the
+            // timer through UpdateButtonEnabledState.
+            _pulseTimer?.Stop();
 
             Loaded -= PulsingButton_Loaded;
             _animationCancellation?.Cancel();
@@ -323,9 +323,9 @@ public partial class PulsingButton : ContentView, INotifyPropertyChanged
     private void StartPulseAnimation()
     {
         // Only one sweep runs at a time. A tick that arrives during a sweep is dropped, not
-        // queued. A sweep lasts about 1500 ms: a 1200 ms slide, with the 300 ms fade-in running
-        // alongside it, then a 300 ms fade-out. With the default 4000 ms interval, ticks normally
-        // fall between sweeps.
+        // queued. A sweep lasts ShimmerDuration plus 300 ms: the slide, with the 300 ms fade-in
+        // running alongside it, then a 300 ms fade-out. With the defaults, 1900 ms, ticks of the
+        // 4000 ms interval normally fall between sweeps.
         if (IsPulsing || !IsButtonEnabled)
             return;
 
@@ -373,8 +373,8 @@ public partial class PulsingButton : ContentView, INotifyPropertyChanged
     private async Task AnimateShimmer(CancellationToken cancellationToken)
     {
         // Sizes come from the inner button, which is 20 less than the container because of its 10
-        // margin on each side. With the default width of 200, the button is 180 wide. The sweep is
-        // then 72 wide, starts at -180 and slides to +180. Its 72 height is clipped to the
+        // margin on each side. With the default width of 200, the button is 180 wide. At the default
+        // ShimmerWidthRatio of 0.4, the sweep is then 72 wide, starts at -180 and slides to +180. Its 72 height is clipped to the
         // button's 60 by the container.
         try
         {
@@ -393,12 +393,12 @@ public partial class PulsingButton : ContentView, INotifyPropertyChanged
             // Create the actual shimmer element
             var shimmerOverlay = new Frame
             {
-                BackgroundColor = Color.FromRgba(76, 195, 255, 0.2),
+                BackgroundColor = Color.FromRgba(76, 195, 255, ShimmerOpacity),
                 BorderColor = Colors.Transparent,
                 CornerRadius = 4, // Slightly sharper corners for the shimmer
                 IsVisible = true,
                 Opacity = 0,
-                WidthRequest = MainButton.Width * 0.4, // 40% of the button width
+                WidthRequest = MainButton.Width * ShimmerWidthRatio, // This share of the button width
                 HeightRequest = MainButton.Height * 1.2, // Slightly taller than the button for better visibility
                 TranslationX = -MainButton.Width, // Start completely off-screen
                 RotationY = 15, // Subtle angle for more dynamic effect
@@ -411,19 +411,22 @@ public partial class PulsingButton : ContentView, INotifyPropertyChanged
 
             // Add the container on top of the button
             ButtonContainer.Children.Add(shimmerContainer);
+            // Cancelling the token stops the sweep's animations.
+            using var cancellation = cancellationToken.Register(() => shimmerOverlay.CancelAnimations());
 
             // Fade in quickly
             var fadeTask = shimmerOverlay.FadeTo(0.8, 300, Easing.SinIn);
 
             // Slide through the button
             var slideTask = shimmerOverlay.TranslateTo(
-                MainButton.Width, 0, 1200, Easing.SinInOut); // Start from left edge to beyond right edge
+                MainButton.Width, 0, (uint)ShimmerDuration, Easing.SinInOut); // Start from left edge to beyond right edge
 
             // Wait for the animation to complete
             await Task.WhenAll(fadeTask, slideTask);
 
-            // Fade out
-            await shimmerOverlay.FadeTo(0, 300, Easing.SinOut);
+            // Fade out, unless the sweep was cancelled
+            if (!cancellationToken.IsCancellationRequested)
+                await shimmerOverlay.FadeTo(0, 300, Easing.SinOut);
 
             // Remove the container once animation is complete
             ButtonContainer.Children.Remove(shimmerContainer);
@@ -487,7 +490,7 @@ public partial class PulsingButton : ContentView, INotifyPropertyChanged
         nameof(ShimmerDuration), typeof(int), typeof(PulsingButton), 1600, BindingMode.OneWay);
 
     public static readonly BindableProperty ButtonTextProperty = BindableProperty.Create(
-        nameof(ButtonText), typeof(string), typeof(PulsingButton), "Start Shift", BindingMode.OneWay,
+        nameof(ButtonText), typeof(string), typeof(PulsingButton), "Submit", BindingMode.OneWay,
         propertyChanged: (bindable, oldValue, newValue) =>
         {
             // A value set through this property is copied into _buttonText. The inner button's

@@ -66,6 +66,20 @@ public class PulsingButtonTests
     }
 
     [Fact]
+    public async Task Pulse_SweepsWithTheShimmerSettings()
+    {
+        var button = Show(() => new PulsingButton { AutoPulse = false, ShimmerOpacity = 0.5, ShimmerWidthRatio = 0.25, ShimmerDuration = 4000 });
+        Field<Button>(button, "MainButton").Layout(new Rect(0, 0, 200, 60));
+
+        button.Pulse();
+        var shimmer = (Frame)((Grid)Field<Grid>(button, "ButtonContainer")[3])[0];
+        Assert.Equal((0.5f, 45d), (shimmer.BackgroundColor.Alpha, shimmer.WidthRequest));
+        await Task.Delay(1800);
+        Assert.True(button.IsPulsing);
+        await Until(() => !button.IsPulsing);
+    }
+
+    [Fact]
     public void AutoPulseAndPulseInterval_StartStopAndRetimeTheTimer()
     {
         var button = Show(() => new PulsingButton());
