@@ -374,8 +374,8 @@ public partial class PulsingButton : ContentView, INotifyPropertyChanged
     {
         // Sizes come from the inner button, which is 20 less than the container because of its 10
         // margin on each side. With the default width of 200, the button is 180 wide. At the default
-        // ShimmerWidthRatio of 0.4, the sweep is then 72 wide, starts at -180 and slides to +180. Its 72 height is clipped to the
-        // button's 60 by the container.
+        // ShimmerWidthRatio of 0.4, the sweep is then 72 wide, starts at -180 and slides to +180.
+        // Its 72 height is clipped to the button's 60 by the container.
         try
         {
             // Create a container to limit the shimmer to button bounds
