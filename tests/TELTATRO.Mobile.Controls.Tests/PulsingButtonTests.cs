@@ -74,6 +74,7 @@ public class PulsingButtonTests
         button.Pulse();
         var shimmer = (Frame)((Grid)Field<Grid>(button, "ButtonContainer")[3])[0];
         Assert.Equal((0.5f, 45d), (shimmer.BackgroundColor.Alpha, shimmer.WidthRequest));
+        // Past a 1200 ms slide, the 4000 ms one is still running.
         await Task.Delay(1800);
         Assert.True(button.IsPulsing);
         await Until(() => !button.IsPulsing);
