@@ -1,128 +1,165 @@
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Runtime.CompilerServices;
+using System.Diagnostics.CodeAnalysis;
 using TELTATRO.Common.Logging;
 using TELTATRO.MobileInfrastructure.Core.DeviceSetup;
 using TELTATRO.MobileInfrastructure.Navigation;
 using TELTATRO.MobileInfrastructure.OfflineData.Cache;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Controls;
+using IAppPlatform = Microsoft.Maui.IPlatformApplication;
 
 namespace TELTATRO.Mobile.Controls.Views.ViewsPartial;
 
-public class RegistrationInfoViewModel : INotifyPropertyChanged
+public partial class RegistrationInfoView : ContentView
 {
-    private readonly IDeviceRegistrationManager _deviceRegistrationManager;
-    private readonly IOfflineDataCache _offlineDataCache;
-    private readonly IAppNavigator _appNavigator;
-    private readonly IErrorLogger _errorLogger;
-    private readonly Func<string> _changeRegistrationPageNameProvider;
+	private readonly RegistrationInfoViewModel? _viewModel;
+	private readonly IErrorLogger? _errorLogger;
 
-    /// <summary>
-    /// Only the registration manager is required. Every other dependency may be null, and each use
-    /// checks for it.
-    /// </summary>
-    public RegistrationInfoViewModel(
-        IDeviceRegistrationManager deviceRegistrationManager,
-        IOfflineDataCache offlineDataCache = null,
-        IAppNavigator appNavigator = null,
-        IErrorLogger errorLogger = null,
-        Func<string> changeRegistrationPageNameProvider = null)
-    {
-        _deviceRegistrationManager = deviceRegistrationManager;
-        _offlineDataCache = offlineDataCache;
-        _appNavigator = appNavigator;
-        _errorLogger = errorLogger;
-        _changeRegistrationPageNameProvider = changeRegistrationPageNameProvider;
-    }
+	public static readonly BindableProperty SizeMultiplierProperty =
+		BindableProperty.Create(
+			nameof(SizeMultiplier),
+			typeof(double),
+			typeof(RegistrationInfoView),
+			defaultValue: 1.0,
+			defaultBindingMode: BindingMode.OneWay,
+			propertyChanged: OnSizeMultiplierChanged);
 
-    private string _tenantCode = string.Empty;
-    public string TenantCode
-    {
-        get => _tenantCode;
-        private set => SetProperty(ref _tenantCode, value);
-    }
+	public static readonly BindableProperty ChangeRegistrationPageNameProperty =
+		BindableProperty.Create(
+			nameof(ChangeRegistrationPageName),
+			typeof(string),
+			typeof(RegistrationInfoView),
+			defaultValue: string.Empty,
+			defaultBindingMode: BindingMode.OneWay);
 
-    private string _deviceCode = string.Empty;
-    public string DeviceCode
-    {
-        get => _deviceCode;
-        private set => SetProperty(ref _deviceCode, value);
-    }
+	private const double BaseFontSize = 12;
+	private const double BaseHeight = 30;
+	private const double BasePaddingH = 20;
+	private const double BasePaddingV = 2.5;
+	private const double BaseSpacing = 8;
+	private const double BaseDividerHeight = 13;
+	private const double BaseCornerRadius = 6;
+	private const double BaseChangeRegFontSize = 14;
+	private const double BaseRootSpacing = 10;
 
-    private bool _isLoaded;
-    public bool IsLoaded
-    {
-        get => _isLoaded;
-        private set => SetProperty(ref _isLoaded, value);
-    }
-
-    public async System.Threading.Tasks.Task Load()
-    {
-        LocalDeviceRegistration registration = await _deviceRegistrationManager.GetLocalDeviceRegistration();
-
-        if (registration != null)
-        {
-            // Null codes become empty strings, so bound views never receive null.
-            TenantCode = registration.TenantCode ?? string.Empty;
-            DeviceCode = registration.DeviceCode ?? string.Empty;
-        }
-        else
-        {
-            TenantCode = string.Empty;
-            DeviceCode = string.Empty;
-        }
-
-        // This is set even when no registration is stored, so it means the load finished, not that
-        // a registration exists. An exception from the manager propagates and leaves it unchanged.
-        IsLoaded = true;
-    }
-
-    public System.Threading.Tasks.Task Refresh() => Load();
-
-    public async System.Threading.Tasks.Task GoToChangeRegistration()
-    {
-        try
-        {
-            string pageName = _changeRegistrationPageNameProvider?.Invoke();
-            // With no provider or an empty name, nothing happens and no warning is logged.
-            if (string.IsNullOrEmpty(pageName))
-                return;
-
-            if (_appNavigator == null)
-            {
-                _errorLogger?.AddWarningToErrorLog(
-                    $"RegistrationInfoView cannot navigate to {pageName} because IAppNavigator is not registered in the host app's container.",
-                    LogMetaData.None);
-                return;
-            }
-
-            await _appNavigator.NavigateTo(pageName, null);
-        }
-        catch (Exception exc)
-        {
-            // Exceptions are logged, not rethrown, so the returned task always completes normally.
-            // With no logger they vanish.
-            _errorLogger?.AddToErrorLog(exc, LogMetaData.None);
-        }
-    }
-
-    public event PropertyChangedEventHandler PropertyChanged;
-
-	protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
+	public double SizeMultiplier
 	{
-		PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+		get => (double)GetValue(SizeMultiplierProperty);
+		set => SetValue(SizeMultiplierProperty, value);
 	}
 
-	protected bool SetProperty<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
+	public string ChangeRegistrationPageName
 	{
-		// Equal values raise no PropertyChanged. Strings compare by value, so an unchanged reload
-		// stays silent.
-		if (EqualityComparer<T>.Default.Equals(field, value)) return false;
-
-		field = value;
-		OnPropertyChanged(propertyName);
-		return true;
+		get => (string)GetValue(ChangeRegistrationPageNameProperty);
+		set => SetValue(ChangeRegistrationPageNameProperty, value);
 	}
+
+	/// <summary>
+	/// Optional escape hatch: fires when Change Registration is tapped, in case the host
+	/// app doesn't fit the route/handler-by-name shape.
+	/// </summary>
+	public event EventHandler? ChangeRegistrationRequested;
+
+	public RegistrationInfoView()
+	{
+		InitializeComponent();
+
+		var services = IAppPlatform.Current?.Services;
+
+		var deviceRegistrationManager = services?.GetService<IDeviceRegistrationManager>();
+		_errorLogger = services?.GetService<IErrorLogger>();
+
+		// Without a registration manager there is no view model or binding context, so the labels
+		// stay empty and only the event and warning remain.
+		if (deviceRegistrationManager is not null)
+		{
+			var offlineCache = services?.GetService<IOfflineDataCache>();
+			var navigator = services?.GetService<IAppNavigator>();
+
+			_viewModel = new RegistrationInfoViewModel(
+				deviceRegistrationManager,
+				offlineCache,
+				navigator,
+				_errorLogger,
+				() => ChangeRegistrationPageName);
+
+			BindingContext = _viewModel;
+		}
+
+		Loaded += OnLoaded;
+	}
+
+	private static void OnSizeMultiplierChanged(BindableObject bindable, object oldValue, object newValue)
+	{
+		if (bindable is RegistrationInfoView control && newValue is double multiplier)
+		{
+			control.ApplySizeMultiplier(multiplier);
+		}
+	}
+
+	private void ApplySizeMultiplier(double multiplier)
+	{
+		// container
+		ContainerBorder.HeightRequest = BaseHeight * multiplier;
+		ContainerBorder.Padding = new Thickness(BasePaddingH * multiplier, BasePaddingV * multiplier);
+
+		// Scale corner radius with multiplier
+		var radiusMultiplier = 1.0 + ((multiplier - 1.0) * 4.0);
+		BorderShape.CornerRadius = (float)(BaseCornerRadius * radiusMultiplier);
+
+		ContentStack.Spacing = BaseSpacing * multiplier;
+		RootStack.Spacing = BaseRootSpacing * multiplier;
+
+		// text
+		TenantCodeLabel.FontSize = BaseFontSize * multiplier;
+		DeviceCodeLabel.FontSize = BaseFontSize * multiplier;
+
+		// Change Registration link: scale relative to overall size, less aggressively
+		ChangeRegistrationLabel.FontSize = BaseChangeRegFontSize * (1.0 + ((multiplier - 1.0) / 3.0));
+
+		// divider - scales with overall size
+		Divider.HeightRequest = BaseDividerHeight * multiplier;
+	}
+
+	private async void OnChangeRegistrationTapped(object sender, TappedEventArgs e)
+	{
+		// Handler presence is captured before invoking, so a handler that unsubscribes while
+		// running does not cause the warning.
+		var hadHandlers = ChangeRegistrationRequested is not null;
+		ChangeRegistrationRequested?.Invoke(this, EventArgs.Empty);
+
+		// Warn only when nothing else claimed the tap either: a host driving this
+		// through ChangeRegistrationRequested is behaving as the view intends.
+		if (!hadHandlers && string.IsNullOrEmpty(ChangeRegistrationPageName))
+		{
+			_errorLogger?.AddWarningToErrorLog(
+				$"Change Registration was tapped but the host app wired up neither route nor " +
+				$"handler, so nothing happens. Set {nameof(RegistrationInfoView)}." +
+				$"{nameof(ChangeRegistrationPageName)}, or subscribe to " +
+				$"{nameof(ChangeRegistrationRequested)}.",
+				LogMetaData.None);
+		}
+
+		// The view model's navigation still runs after the event is raised, so subscribing does
+		// not suppress it.
+		if (_viewModel is not null)
+		{
+			await _viewModel.GoToChangeRegistration();
+		}
+	}
+
+	private async void OnLoaded(object sender, EventArgs e)
+	{
+		if (_viewModel is not null)
+		{
+			await _viewModel.Load();
+		}
+
+		// The property-changed callback never fires for the default 1.0, so sizes are applied here
+		// on every load; without it the XAML values (height 28, padding 16,2) would remain instead
+		// of the base constants (30, 20,2.5).
+		ApplySizeMultiplier(SizeMultiplier);
+	}
+
+	/// <summary>Re-read the registration record. Useful after a cached value changes under us.</summary>
+	public Task Refresh() => _viewModel?.Refresh() ?? Task.CompletedTask;
 }
