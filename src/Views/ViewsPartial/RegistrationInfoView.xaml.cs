@@ -5,7 +5,7 @@ using TELTATRO.MobileInfrastructure.Navigation;
 using TELTATRO.MobileInfrastructure.OfflineData.Cache;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Controls;
-using IAppPlatform = Microsoft.Maui.IPlatformApplication;
+using Microsoft.Maui;
 
 namespace TELTATRO.Mobile.Controls.Views.ViewsPartial;
 
@@ -63,7 +63,7 @@ public partial class RegistrationInfoView : ContentView
 	{
 		InitializeComponent();
 
-		var services = IAppPlatform.Current?.Services;
+		var services = IPlatformApplication.Current?.Services;
 
 		var deviceRegistrationManager = services?.GetService<IDeviceRegistrationManager>();
 		_errorLogger = services?.GetService<IErrorLogger>();
