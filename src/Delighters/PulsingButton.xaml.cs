@@ -9,8 +9,6 @@ using System.Windows.Input;
 
 namespace TELTATRO.Mobile.Controls.Delighters;
 
-// Add INotifyPropertyChanged for proper binding
-
 public partial class PulsingButton : ContentView, INotifyPropertyChanged
 {
     public bool IsPulsing
@@ -453,7 +451,7 @@ public partial class PulsingButton : ContentView, INotifyPropertyChanged
     public event EventHandler Clicked;
 
     /// <summary>
-    /// This must match the PulseIntervalProperty default, which is also 4000.
+    /// The PulseIntervalProperty default and the timer's starting interval, in milliseconds.
     /// </summary>
     private const int PulseDurationInBetweenPulses = 4000;
 
@@ -471,7 +469,7 @@ public partial class PulsingButton : ContentView, INotifyPropertyChanged
         });
 
     public static readonly BindableProperty PulseIntervalProperty = BindableProperty.Create(
-        nameof(PulseInterval), typeof(int), typeof(PulsingButton), 4000, BindingMode.OneWay,
+        nameof(PulseInterval), typeof(int), typeof(PulsingButton), PulseDurationInBetweenPulses, BindingMode.OneWay,
         propertyChanged: (bindable, oldValue, newValue) =>
         {
             // The current AutoPulse is passed so that start or stop is re-checked along with the
