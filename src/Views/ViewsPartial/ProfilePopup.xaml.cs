@@ -27,25 +27,25 @@ public partial class ProfilePopup : ContentView
 
     private static void OnUserNameChanged(BindableObject bindable, object oldValue, object newValue)
     {
-        if (bindable is ProfilePopup popup && newValue is string header)
+        if (bindable is ProfilePopup popup && newValue is string userName)
         {
-            popup.UserNameLabel.Text = header;
+            popup.UserNameLabel.Text = userName;
         }
     }
 
     private static void OnUserRoleChanged(BindableObject bindable, object oldValue, object newValue)
     {
-        if (bindable is ProfilePopup popup && newValue is string header)
+        if (bindable is ProfilePopup popup && newValue is string userRole)
         {
-            popup.UserRoleLabel.Text = header;
+            popup.UserRoleLabel.Text = userRole;
         }
     }
 
     private static void OnVersionChanged(BindableObject bindable, object oldValue, object newValue)
     {
-        if (bindable is ProfilePopup popup && newValue is string header)
+        if (bindable is ProfilePopup popup && newValue is string version)
         {
-            popup.VersionLabel.Text = header;
+            popup.VersionLabel.Text = version;
         }
     }
 
